@@ -28,6 +28,7 @@ namespace Subassembly
 	        {
 	            if(!System.IO.File.Exists(templatePath))
 	            {
+	                InitializeMethods(proxyDLLPath);
 	                return;
 	            }
 	            else

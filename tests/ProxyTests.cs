@@ -44,6 +44,8 @@ public class ProxyTests
         Assert.DoesNotContain("Redraw", RunHost());
         File.SetLastWriteTime(Template, DateTime.Now.AddMinutes(1));
         Assert.Contains("Redraw" + Values, RunHost());
+        File.Delete(Template);
+        Assert.Contains("Redraw" + Values, RunHost());
     }
 
     [Fact]
