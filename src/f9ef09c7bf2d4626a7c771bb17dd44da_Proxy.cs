@@ -47,10 +47,7 @@ namespace Subassembly
 	            string sourceCodes = proxyDLLTemplate.Replace("%SubassemblyClassName_Proxy%", "IP_Carriageway_Example_P02");
 	            sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "f9ef09c7bf2d4626a7c771bb17dd44da");
 	            sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.4.2119.0");
-	            string referenceAssemby1 = "System.Windows.Forms.dll";
-	            string referenceAssemby2 = "Microsoft.CSharp.dll";
-	            string referenceAssemby3 = "System.dll";
-	            string[] assembliesReferenced = { referenceAssemby1,  referenceAssemby2,  referenceAssemby3  };
+	            string[] assembliesReferenced = { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
 	            if(System.IO.File.Exists(proxyDLLPath))
 	            {
 	                System.IO.File.Delete(proxyDLLPath);
